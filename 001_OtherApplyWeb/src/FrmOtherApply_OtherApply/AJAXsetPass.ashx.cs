@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.SessionState;
 using Newtonsoft.Json;
-using System.Data.SqlClient;
+using System.Data.Common;
 using System.Configuration;
 using ShareTable.DAO;
 using approved.Biz;
@@ -71,9 +71,9 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
         private void UpdateAccData(int iTsbYear, int iTsbApplyNo, int iTsbDecideNo, int iTsbPrePayYear, int iTsbPayNo,bool tmpFlag)
         {
            string strTransToAccounting = ConfigurationManager.AppSettings["SentVisaDataToAccSys"].ToString();
-            SqlConnection cn = null;
-            SqlCommand SqlCmd = null;
-            SqlTransaction sTrans = null;
+            DbConnection cn = null;
+            DbCommand SqlCmd = null;
+            DbTransaction sTrans = null;
             bool LocalCnFlag = MyDBTools.DBSQLTool.CheckConnection(ref SqlCmd, ref sTrans, ref cn);
 
             try

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using codDepartNameT.Interface.Service;
-using Microsoft.Practices.Unity;
+using Unity;
 using MyLibrary;
 using ShareTable.DAO;
 using tsbApplyT.Interface.Service;

@@ -1,7 +1,7 @@
 using Core.BaseForm;
 using DB.SystemData.DAT;
 using DBModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using MyLibrary;
 using MyLibrary.Plugin;
 using Newtonsoft.Json;
@@ -767,7 +767,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                         return;
                     }
                     // 檢查歲入項目是否超過可使用餘額
-                    saveMessage += shareFunction01.fun05.ChekALL(Keys.tsbYear,Keys.tsbApplyNo);
+                    saveMessage += shareFunction01.fun05.ChekALL(tsbApplyTemp.tsbYear,tsbApplyTemp.tsbApplyNo);
                     if (saveMessage.Length == 0)
                     {
                         isOverSts = true;
@@ -997,9 +997,9 @@ setTimeout(function(){
                     tmpS.tsbBgtDepCode = tsbApplyDtlModel.tsbBgtDepCode;
                     tmpS.tsbBizCode = tsbApplyDtlModel.tsbBizCode;
 
-                    tmpS.tsbPayeeNo = dataModels["No"].ToString();
-                    tmpS.tsbPayeeName = dataModels["Name"].ToString();
-                    tmpS.tsbPayeeKind = dataModels["PayeeKind"].ToString();
+                    tmpS.tsbPayeeNo = dataModels["EtsbPayeeNo"].ToString();
+                    tmpS.tsbPayeeName = dataModels["EtsbPayeeName"].ToString();
+                    tmpS.tsbPayeeKind = dataModels["EtsbPayeeKind"].ToString();
 
                     if (tmpLS_ModifyShowViewModel01 == null) tmpLS_ModifyShowViewModel01 = new List<ModifyShowViewModel01>();
                     tmpLS_ModifyShowViewModel01.Add(tmpS);

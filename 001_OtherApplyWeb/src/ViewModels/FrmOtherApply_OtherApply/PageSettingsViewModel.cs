@@ -1,12 +1,7 @@
-using Core.Interface.Service;
-using DB.SystemData.DAT.DAO;
-using DB.SystemData.DAT.DTOs;
 using DBModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using MyLibrary;
 using shareFunction01;
-using ShareTable.InterfaceData.DAO;
-using ShareTable.InterfaceData.DTOs;
 using System;
 using tsbApplyT.Interface.Service;
 

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="AJAXoulOtherApply.ashx.cs" Class="OtherApply.Web.FrmOtherApply_OtherApply.AJAXoulOtherApply" %>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="OtherApply.Web.Global" Language="C#" %>
