@@ -61,7 +61,7 @@ namespace OtherApply.Tests
             clerk.Get(ListUrl);
             Assert.DoesNotContain("chkPass", clerk.Html);
             Assert.DoesNotContain("btnsetPass", clerk.Html);
-            Assert.Contains("id=\"ddltsbWorkUnitNo\" class=\"aspNetDisabled\"", clerk.Html);
+            Assert.Contains("name=\"ddltsbWorkUnitNo\" disabled=\"disabled\"", clerk.Html);
             Assert.Contains("selected=\"selected\" value=\"B02\"", clerk.Html);
             Assert.Contains("chkPass", new Site().Get(ListUrl));
 
