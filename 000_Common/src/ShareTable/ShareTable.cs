@@ -21,6 +21,7 @@ namespace ShareTable.DAO
 
         public void Dispose()
         {
+            // 每次查詢自行開關連線，無須釋放
         }
     }
 
@@ -68,8 +69,14 @@ namespace ShareTable.DAO
             _deleted.Clear();
         }
 
+        /// <summary>
+        /// 捨棄尚未 Save 的異動
+        /// </summary>
         public void Dispose()
         {
+            _added.Clear();
+            _deleted.Clear();
+            _fetched.Clear();
         }
     }
 
