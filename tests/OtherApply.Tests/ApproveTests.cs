@@ -10,7 +10,7 @@ namespace OtherApply.Tests
     {
         private static JObject SetPass(Site site, string array)
         {
-            return JObject.Parse(site.Send(Site.Menu + "AJAXsetPass.ashx", new Dictionary<string, string> { { "Array", array } }));
+            return JObject.Parse(site.Send(Site.Menu + "AJAXsetPass.ashx", new Dictionary<string, string> { { "MenuID", "A0101" }, { "Array", array } }));
         }
 
         /// <summary>The pass flags of tsbApply, tsbDecide and tsbPay, and the count of remit rows.</summary>
@@ -40,14 +40,37 @@ namespace OtherApply.Tests
         }
 
         [Fact]
-        public void AFailingItemChangesNothing()
+        public void AFailingOrRefusedApprovalChangesNothing()
         {
             var site = new Site();
-            int a = CreateTests.Create(site, "審核失敗");
+            int a = CreateTests.Create(site, "審核失敗"), b = CreateTests.Create(site, "會計介面失敗");
             SetPass(site, "[{\"Year\":\"115\",\"ApplyNo\":\"" + a + "\",\"IsCheck\":\"true\"}]");
             JObject result = SetPass(site, "[{\"Year\":\"115\",\"ApplyNo\":\"" + a + "\",\"IsCheck\":\"false\"},{\"Year\":\"115\",\"ApplyNo\":\"1\"}]");
             Assert.False((bool)result["success"]);
             Assert.Equal("1,1,1:1", State(a));
+
+            // A mode 1 user and a user without the menu may not approve.
+            foreach (var user in new[] { new Site("clerk", "A01", 2), new Site("guest", "A01", 3) })
+            {
+                result = SetPass(user, "[{\"Year\":\"115\",\"ApplyNo\":\"" + a + "\",\"IsCheck\":\"false\"}]");
+                Assert.False((bool)result["success"]);
+                Assert.Equal("您沒有權限進入此單元。", (string)result["msg"]);
+                Assert.Equal("1,1,1:1", State(a));
+            }
+
+            // The accounting interface table refuses the remit rows: the failure is reported and nothing is approved.
+            string before = State(b);
+            Site.Query("ALTER TABLE accRemitData ADD CONSTRAINT refuse_remit CHECK (tsbMoney < 0) NOT VALID");
+            try
+            {
+                result = SetPass(site, "[{\"Year\":\"115\",\"ApplyNo\":\"" + b + "\",\"IsCheck\":\"true\"}]");
+            }
+            finally
+            {
+                Site.Query("ALTER TABLE accRemitData DROP CONSTRAINT refuse_remit");
+            }
+            Assert.False((bool)result["success"]);
+            Assert.Equal(before, State(b));
         }
     }
 }

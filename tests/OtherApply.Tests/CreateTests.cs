@@ -37,7 +37,7 @@ namespace OtherApply.Tests
             var picked = Line("410", "2500");
             picked["txtPayeeReturnData"] = "[{\"No\":\"87654321\",\"Name\":\"光明資訊公司\",\"PayeeKind\":\"1\"}]";
             site.Post("btnAddApplyDtl", picked);
-            Assert.Contains("4000", site.Html);
+            Assert.Contains("value=\"4,000\" name=\"FormView1$txttsbMoney\"", site.Html);
             site.Post("btnSave", new Dictionary<string, string> { { "FormView1$txttsbTrustSubsidyName", "新增測試" } });
             Assert.Contains("資料更新成功", site.Html);
 

@@ -44,6 +44,27 @@ namespace OtherApply.Tests
         }
 
         [Fact]
+        public void EditSavesALineWithoutAPaymentLineBeforeOthersAndDeletesARemovedLine()
+        {
+            var site = new Site();
+            site.Get(CreateTests.CreateUrl);
+            foreach (string money in new[] { "100", "200", "300" })
+                site.Post("btnAddApplyDtl", CreateTests.Line("310", money, "王小明", "A123456789"));
+            site.Post("btnSave", new Dictionary<string, string> { { "FormView1$txttsbTrustSubsidyName", "移除明細" } });
+            int no = (int)Site.Query("SELECT tsbApplyNo FROM tsbApply WHERE tsbTrustSubsidyName = '移除明細' ORDER BY tsbApplyNo DESC").Rows[0][0];
+            Site.Query("DELETE FROM tsbPayDtl WHERE tsbYear = 115 AND tsbApplyNo = @p0 AND tsbApplySeq = 1", no);
+
+            site.Get(Url(no, "Edit"));
+            site.Post("btnDeleteApplyDtl", new Dictionary<string, string> { { "txttsbApplySeq", "2" } });
+            site.Post("btnSave");
+            Assert.Contains("資料更新成功", site.Html);
+
+            Assert.Equal(new[] { "1:100", "3:300" }, Lines("tsbApplyDtl", no));
+            Assert.Equal(new[] { "1:100:王小明", "3:300:王小明" }, Lines("tsbDecideDtl", no));
+            Assert.Equal(new[] { "1:100:王小明", "3:300:王小明" }, Lines("tsbPayDtl", no));
+        }
+
+        [Fact]
         public void ViewIsReadOnlyAndDeleteRemovesTheRowsOfAllSixTables()
         {
             var site = new Site();

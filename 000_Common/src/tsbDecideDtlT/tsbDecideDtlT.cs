@@ -42,6 +42,7 @@ namespace tsbDecideDtlT.Interface.Service
         void NewData(List<tsbDecideDtlDTO> list);
         IEnumerable<tsbDecideDtlDTO> SelectDataByKeys(int tsbApplySeq, int tsbApplyNo, int tsbYear, int tsbDecideSeq, int tsbDecideNo);
         void EditData(List<tsbDecideDtlDTO> list, int tsbApplySeq, int tsbApplyNo, int tsbYear, int tsbDecideSeq, int tsbDecideNo);
+        void DeleteDataByKeys(int tsbApplySeq, int tsbApplyNo, int tsbYear, int tsbDecideSeq, int tsbDecideNo);
     }
 }
 
@@ -64,6 +65,11 @@ namespace tsbDecideDtlT.Service
         public void EditData(List<tsbDecideDtlDTO> list, int tsbApplySeq, int tsbApplyNo, int tsbYear, int tsbDecideSeq, int tsbDecideNo)
         {
             list.ForEach(x => Crud.Save(x, tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideSeq, tsbDecideNo));
+        }
+
+        public void DeleteDataByKeys(int tsbApplySeq, int tsbApplyNo, int tsbYear, int tsbDecideSeq, int tsbDecideNo)
+        {
+            Crud.Delete(tsbYear, tsbApplyNo, tsbApplySeq, tsbDecideSeq, tsbDecideNo);
         }
     }
 }

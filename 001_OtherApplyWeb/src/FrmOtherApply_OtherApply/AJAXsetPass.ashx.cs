@@ -25,6 +25,15 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
             string strPassUser = context.Session["default_UserName"].ToString();
             string strCheck = context.Request.Form["Array"];
             if (string.IsNullOrEmpty(strCheck)) strCheck = "";
+            //審核限此單元模式 2 的使用者
+            using (sysMenuBaseDAO tmpBaseDAO = new sysMenuBaseDAO())
+            {
+                if (tmpBaseDAO.checkMenu(context.Request.Form["MenuID"], DBConver.ToShort(context.Session["default_UserSysNo"])) != "2")
+                {
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultClass() { success = false, msg = "您沒有權限進入此單元。" }));
+                    return;
+                }
+            }
             if (!strCheck.Equals(""))
             {
                 List<tsbApply> list_appPlan = Newtonsoft.Json.JsonConvert.DeserializeObject<List<tsbApply>>(strCheck);
@@ -99,6 +108,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                 {
                     sTrans.Rollback();
                 }
+                throw;
             }
             finally
             {

@@ -96,7 +96,7 @@
             xhr.open('POST', 'AJAXsetPass.ashx');
             xhr.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
             xhr.onload = function () { alert(JSON.parse(xhr.responseText).msg); location.reload(); };
-            xhr.send('Array=' + encodeURIComponent(JSON.stringify(items)));
+            xhr.send('MenuID=' + encodeURIComponent(menuId) + '&Array=' + encodeURIComponent(JSON.stringify(items)));
             return false;
         }
 

@@ -148,7 +148,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
 
                 if (hlkSelect != null)
                 {
-                    System.Text.RegularExpressions.Regex ReSelectedIndex = new System.Text.RegularExpressions.Regex("selectedIndex=.+?");
+                    System.Text.RegularExpressions.Regex ReSelectedIndex = new System.Text.RegularExpressions.Regex("selectedIndex=\\d+");
 
                     if (ReSelectedIndex.IsMatch(url))
                     {

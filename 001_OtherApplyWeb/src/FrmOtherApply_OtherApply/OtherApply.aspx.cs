@@ -667,6 +667,16 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
 
                         tsbPayDtlDAO tbPayDtlDao = new tsbPayDtlDAO();
 
+                        //已移除的會簽明細：一併刪除其決行明細及撥款明細
+                        DataTable dt_based = new tsbApplyDtlT.Biz.tsbApplyDtlTBase01().getApplyDtlDataByYearAndNo(tsbApplyTemp.tsbYear, tsbApplyTemp.tsbApplyNo);
+                        foreach (tsbApplyDtlDTO tmpOld in tsbApplyDtlT.DAT.tsbApplyDtlT02.ToList<tsbApplyDtlDTO>(dt_based).Where(x => !this._tsbApplyDtl.Any(y => y.tsbApplySeq == x.tsbApplySeq)))
+                        {
+                            _tsbApplyDtlService.DeleteDataByKeys(tmpOld.tsbApplyNo, tmpOld.tsbYear, tmpOld.tsbApplySeq);
+                            _tsbDecideDtlService.DeleteDataByKeys(tmpOld.tsbApplySeq, tmpOld.tsbApplyNo, tmpOld.tsbYear, tmpOld.tsbApplySeq, 1);
+                            tsbPayDtl tmpPayDtl = tbPayDtlDao.getData(tmpOld.tsbYear, tmpOld.tsbApplyNo, tmpOld.tsbApplySeq, 1, tmpOld.tsbApplySeq, tmpOld.tsbYear, 1);
+                            if (tmpPayDtl != null) tbPayDtlDao.Del(tmpPayDtl);
+                        }
+
                         //會簽明細檔
                         foreach (tsbApplyDtlDTO tmpDTO in this._tsbApplyDtl)
                         {
@@ -715,6 +725,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                             _tsbDecideDtlService.EditData(decideDtlModel, tmpDTO.tsbApplySeq, tmpDTO.tsbApplyNo, tmpDTO.tsbYear, tmpDTO.tsbApplySeq, 1);
 
                             //撥款明細檔
+                            Newvalue = 0;
                             tsbPayDtl tbPayDtlM = tbPayDtlDao.getData(tmpDTO.tsbYear, tmpDTO.tsbApplyNo, tmpDTO.tsbApplySeq, 1, tmpDTO.tsbApplySeq, tmpDTO.tsbYear, 1);
 
                             if (tbPayDtlM == null)
@@ -1015,7 +1026,7 @@ setTimeout(function(){
 
                 txtScript.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
                 if (StrFun.atoi(txtScript.Text) <= 0) txtScript.Text = "0";
-                txtScript.Text = string.Format("{0:N0}", txtScript.Text);
+                txtScript.Text = string.Format("{0:N0}", StrFun.atoi(txtScript.Text));
             }
         }
 
@@ -1109,7 +1120,7 @@ setTimeout(function(){
 
                     txtScript.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
                     if (StrFun.atoi(txtScript.Text) <= 0) txtScript.Text = "0";
-                    txtScript.Text = string.Format("{0:N0}", txtScript.Text);
+                    txtScript.Text = string.Format("{0:N0}", StrFun.atoi(txtScript.Text));
                 }
                 else
                 {
