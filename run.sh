@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$(pwd)
-SITE=$ROOT/001_OtherApplyWeb/src
+SITE=$ROOT/OtherApply.Web/src
 RUN=$ROOT/.run
 WEB_PORT=${WEB_PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
@@ -21,7 +21,7 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 PGBIN=$(ls -d /usr/lib/postgresql/*/bin | tail -n 1)
 
-dotnet build 001_OtherApplyWeb/001_OtherApplyWeb.csproj -nologo -v q
+dotnet build OtherApply.Web/OtherApply.Web.csproj -nologo -v q
 cp stubs/Portal.aspx "$SITE/Portal.aspx"
 
 rm -rf "$RUN"
