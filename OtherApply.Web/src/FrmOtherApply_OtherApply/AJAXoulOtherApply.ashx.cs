@@ -27,26 +27,26 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
             }
         }
 
-        public string getoulayJSONString(string tmpPlanCode, int tmpYear)
+        public string getoulayJSONString(string tmpKind, int tmpYear)
         {
             DataTable dt = new DataTable();
             List<DDLOutlayCodeItem> items = new List<DDLOutlayCodeItem>();
             ResultClass result = new ResultClass();
 
             //依分類號查詢對應的用途別
-            if (tmpPlanCode.Equals("0"))
+            if (tmpKind.Equals("0"))
             {
                 dt = new codOutlayCodeTBase01().getOulayDataForKindNot12(tmpYear);
             }
-            else if (tmpPlanCode.Equals("1"))
+            else if (tmpKind.Equals("1"))
             {
                 dt = new codOutlayCodeTBase01().getOulayDataForKind1(tmpYear);
             }
-            else if (tmpPlanCode.Equals("2"))
+            else if (tmpKind.Equals("2"))
             {
                 dt = new codOutlayCodeTBase01().getOulayDataForKind2(tmpYear);
             }
-            else if (tmpPlanCode.Equals("3"))
+            else if (tmpKind.Equals("3"))
             {
                 dt = new codOutlayCodeTBase01().getOulayDataForKindNotALL(tmpYear);
             }

@@ -37,12 +37,12 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
             if (!strCheck.Equals(""))
             {
                 List<tsbApply> list_appPlan = Newtonsoft.Json.JsonConvert.DeserializeObject<List<tsbApply>>(strCheck);
-                string ResultString = getapplyDtluseOulaycode(list_appPlan, strPassUser);
+                string ResultString = setPass(list_appPlan, strPassUser);
                 context.Response.Write(ResultString);
             }
         }
 
-        public string getapplyDtluseOulaycode(List<tsbApply> tmpLS_tsbApply, string tmpPassUser)
+        public string setPass(List<tsbApply> tmpLS_tsbApply, string tmpPassUser)
         {
             ResultClass result = new ResultClass();
             using (TransactionScope ts = new TransactionScope())
@@ -60,8 +60,8 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                         new approvedBase01().Update_Decide_tsbPassFlag(StrFun.atoi(tmpItem.Year), StrFun.atoi(tmpItem.ApplyNo), 1, tmpFlag, tmpPassUser);
                         new tsbPayDAO().updatePass(StrFun.atoi(tmpItem.Year), StrFun.atoi(tmpItem.ApplyNo), tmpFlag, tmpPassUser);
                         //送會計系統                    
-                        UpdateAccData(DBConver.ToInt(tmpItem.Year), StrFun.atoi(tmpItem.ApplyNo), StrFun.atoi(1)
-                          , DBConver.ToInt(tmpItem.Year), StrFun.atoi(1), tmpItem.IsCheck.ToLower().Equals("true"));
+                        UpdateAccData(DBConver.ToInt(tmpItem.Year), StrFun.atoi(tmpItem.ApplyNo), 1
+                          , DBConver.ToInt(tmpItem.Year), 1, tmpItem.IsCheck.ToLower().Equals("true"));
                     }
 
                     ts.Complete();
@@ -137,7 +137,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
         }
 
         /// <summary>
-        /// 修改Ａ
+        /// 審核項目
         /// </summary>
         public class tsbApply
         {
