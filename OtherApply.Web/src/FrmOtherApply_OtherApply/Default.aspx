@@ -48,7 +48,7 @@
                     <ItemTemplate><%# FormatPlanCode(Eval("tsbYear").ToString(), (string)Eval("tsbPlanCode")) %></ItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="單位">
-                    <ItemTemplate><%# DepParNameFormat((string)Eval("tsbWorkUnitNo")) %></ItemTemplate>
+                    <ItemTemplate><%# DepartNameFormat((string)Eval("tsbWorkUnitNo")) %></ItemTemplate>
                 </asp:TemplateField>
                 <asp:BoundField HeaderText="承辦人" DataField="tsbWorkUserNo" />
                 <asp:BoundField HeaderText="用途說明" DataField="tsbTrustSubsidyName" />

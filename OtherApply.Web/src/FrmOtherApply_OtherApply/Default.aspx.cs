@@ -133,7 +133,6 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
 
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-            GridView gv = (GridView)sender;
             GridViewRow gvr = e.Row;
             tsbApplyT.Domain.DTOs.tsbApplyDTO item = e.Row.DataItem as tsbApplyT.Domain.DTOs.tsbApplyDTO;
 
@@ -179,7 +178,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                     hlkSelect.Text = "V";
 
                 string keyStr = item.tsbYear + "_" + item.tsbApplyNo + "_1_1_" + item.tsbYear;
-                MyLibrary.WebControlExt.SetControlToolTip(gvr, keyStr.ToString());
+                MyLibrary.WebControlExt.SetControlToolTip(gvr, keyStr);
             }
         }
 
@@ -343,7 +342,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
             }
         }
 
-        public string DepParNameFormat(string tsbWorkUnitNo)
+        public string DepartNameFormat(string tsbWorkUnitNo)
         {
             var codDepartName = _codDepartNameService.SelectDataByKeys(tsbWorkUnitNo).FirstOrDefault();
             if (codDepartName == null) return "";
