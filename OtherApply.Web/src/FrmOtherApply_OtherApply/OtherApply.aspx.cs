@@ -162,7 +162,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                     {
                         String[] strs = tmpSlist["mnuMode"].ToString().Split('&');
                         String tmpStr = strs.Where(x => x.Contains("mod")).ToList<String>()[0];
-                        if (tmpStr.Length > 0) Mod = tmpStr.Split('=')[1].ToString();
+                        if (tmpStr.Length > 0) Mod = tmpStr.Split('=')[1];
 
                     }
                 }
@@ -334,7 +334,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                 else
                 {
                     Panel1.SetControlVisible("btnDelete", false);
-                    Panel1.SetControlVisible("btnSave", false); ;
+                    Panel1.SetControlVisible("btnSave", false);
                 }
                 editDiv.Visible = false;
             }
@@ -411,7 +411,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
 
             if (obj != null)
             {
-                obj.DataSource = dataSource; ;
+                obj.DataSource = dataSource;
                 obj.DataValueField = value;
                 obj.DataTextField = text;
                 obj.DataBind();
@@ -424,12 +424,6 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
 
         protected void btnSave_Click(object sender, EventArgs e)
         {
-            Dictionary<string, string> dataModels = new Dictionary<string, string>();
-            editDiv.GetControlsValue<Dictionary<string, string>>(dataModels);
-
-            Dictionary<string, string> dataModels1 = new Dictionary<string, string>();
-            this.FormView1.GetControlsValue<Dictionary<string, string>>(dataModels1);
-
             String saveMessage = "";
             using (TransactionScope scope = new TransactionScope())
             {
@@ -530,14 +524,12 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                             List<tsbDecideDtlDTO> tsbDecideDtlModel = new List<tsbDecideDtlDTO>();
                             foreach (tsbApplyDtlDTO tmpDTO in this._tsbApplyDtl)
                             {
-                                ModifyShowViewModel01 tmpLS_ModifyShowViewModel = tmpLS_ModifyShowViewModel01.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplySeq == StrFun.atoi(tmpDTO.tsbApplySeq)).FirstOrDefault();
+                                ModifyShowViewModel01 tmpLS_ModifyShowViewModel = tmpLS_ModifyShowViewModel01.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplySeq == tmpDTO.tsbApplySeq).FirstOrDefault();
 
                                 tmpDTO.tsbApplyNo = tsbApplyNoNumber;
                                 tmpDTO.tsbYear = StrFun.atoi(Session["default_Year"]);
                                 tmpDTO.tsbBgtYear = StrFun.atoi(Session["default_Year"]);
                                 tmpDTO.tsbOutlayYear = StrFun.atoi(Session["default_Year"]);
-                                tmpDTO.tsbPlanCode = tmpDTO.tsbPlanCode;
-                                tmpDTO.tsbBizCode = tmpDTO.tsbBizCode;
                                 tmpDTO.tsbMoney1 = 0m;
 
                               
@@ -680,7 +672,7 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                         //會簽明細檔
                         foreach (tsbApplyDtlDTO tmpDTO in this._tsbApplyDtl)
                         {
-                            ModifyShowViewModel01 tmpLS_ModifyShowViewModel = tmpLS_ModifyShowViewModel01.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplySeq == StrFun.atoi(tmpDTO.tsbApplySeq)).FirstOrDefault();
+                            ModifyShowViewModel01 tmpLS_ModifyShowViewModel = tmpLS_ModifyShowViewModel01.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplySeq == tmpDTO.tsbApplySeq).FirstOrDefault();
 
                             //會簽明細檔
                             List<tsbApplyDtlDTO> tsbApplyDtlM = new List<tsbApplyDtlDTO>();
@@ -690,7 +682,6 @@ namespace OtherApply.Web.FrmOtherApply_OtherApply
                             tmpDTO.tsbYear = tsbApplyTemp.tsbYear;
                             tmpDTO.tsbMoney1 = 0;
                             tmpDTO.tsbBgtYear = System.Convert.ToInt32(Session["default_Year"].ToString());                              
-                            tmpDTO.tsbPlanCode = tmpDTO.tsbPlanCode;
 
                             tsbApplyDtlM.Add(tmpDTO);
 
@@ -908,10 +899,10 @@ setTimeout(function(){
             {
                 //若預算檔中有此筆資料
                 short int_bgtYear = System.Convert.ToInt16(Session["default_Year"].ToString());
-                String tsbBgtSourceCode = dataModels["codBgtOrigin"].ToString();
-                String tsbAccKind = dataModels["codAccKindName"].ToString();
+                String tsbBgtSourceCode = dataModels["codBgtOrigin"];
+                String tsbAccKind = dataModels["codAccKindName"];
 
-                Boolean tmpBoo = shareFunction01.fun03.ChekhavebgtBudget(int_bgtYear, dataModels["tsbPlanCode"].ToString(), tsbBgtSourceCode, tsbAccKind, Request[ddloulOutlayCode.ClientID].ToString());
+                Boolean tmpBoo = shareFunction01.fun03.ChekhavebgtBudget(int_bgtYear, dataModels["tsbPlanCode"], tsbBgtSourceCode, tsbAccKind, Request[ddloulOutlayCode.ClientID].ToString());
 
                 if (!tmpBoo)
                 {
@@ -919,11 +910,11 @@ setTimeout(function(){
                         return;
                 }
                 _tsbApplyDtl = (List<tsbApplyDtlDTO>)this.ViewState["tsbApplyDtlData"];
-                TextBox txtScript = FormView1.FindControl("txttsbMoney") as TextBox;
+                TextBox txtTotalMoney = FormView1.FindControl("txttsbMoney") as TextBox;
                 int tmpSeq = 0;
                 if (_tsbApplyDtl != null && _tsbApplyDtl.Count > 0)
                 {
-                    tmpSeq = _tsbApplyDtl.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplyNo == DBConver.ToInt(tmpDIM["tsbApplyNo"].ToString())).Max(s => s.tsbApplySeq);
+                    tmpSeq = _tsbApplyDtl.Where(x => x.tsbYear == DBConver.ToInt(Session["default_Year"].ToString()) & x.tsbApplyNo == DBConver.ToInt(tmpDIM["tsbApplyNo"])).Max(s => s.tsbApplySeq);
                 }
                 else
                 {
@@ -951,18 +942,17 @@ setTimeout(function(){
                         tsbApplyDtlModel.tsbApplySeq = ++tmpSeq;
                         tsbApplyDtlModel.tsbOutlayCode = Request[ddloulOutlayCode.ClientID].ToString();
                         tsbApplyDtlModel.tsbPlanCode = Request[ddltsbPlanCode.ClientID].ToString();
-                        tsbApplyDtlModel.tsbPlanCode = dataModels["tsbPlanCode"].ToString();
-                        tsbApplyDtlModel.tsbBgtSourceCode = dataModels["codBgtOrigin"].ToString();
-                        tsbApplyDtlModel.tsbAccKind = dataModels["codAccKindName"].ToString();
-                        tsbApplyDtlModel.tsbBgtDepCode = dataModels["codDepartName"].ToString();
-                        tsbApplyDtlModel.tsbBizCode = dataModels["codBiz"].ToString();
+                        tsbApplyDtlModel.tsbPlanCode = dataModels["tsbPlanCode"];
+                        tsbApplyDtlModel.tsbBgtSourceCode = dataModels["codBgtOrigin"];
+                        tsbApplyDtlModel.tsbAccKind = dataModels["codAccKindName"];
+                        tsbApplyDtlModel.tsbBgtDepCode = dataModels["codDepartName"];
+                        tsbApplyDtlModel.tsbBizCode = dataModels["codBiz"];
 
                         tmpS.tsbYear = tsbApplyDtlModel.tsbYear;
                         tmpS.tsbApplyNo = tsbApplyDtlModel.tsbApplyNo;
                         tmpS.tsbMoney = tsbApplyDtlModel.tsbMoney;
                         tmpS.tsbApplySeq = tsbApplyDtlModel.tsbApplySeq;
                         tmpS.tsbOutlayCode = tsbApplyDtlModel.tsbOutlayCode;
-                        tmpS.tsbPlanCode = tsbApplyDtlModel.tsbPlanCode;
                         tmpS.tsbPlanCode = tsbApplyDtlModel.tsbPlanCode;
                         tmpS.tsbBgtSourceCode = tsbApplyDtlModel.tsbBgtSourceCode;
                         tmpS.tsbAccKind = tsbApplyDtlModel.tsbAccKind;
@@ -990,11 +980,11 @@ setTimeout(function(){
                     tsbApplyDtlModel.tsbApplySeq = tmpSeq + 1;
                     tsbApplyDtlModel.tsbOutlayCode = Request[ddloulOutlayCode.ClientID].ToString();
                     tsbApplyDtlModel.tsbPlanCode = Request[ddltsbPlanCode.ClientID].ToString();
-                    tsbApplyDtlModel.tsbPlanCode = dataModels["tsbPlanCode"].ToString();
-                    tsbApplyDtlModel.tsbBgtSourceCode = dataModels["codBgtOrigin"].ToString();
-                    tsbApplyDtlModel.tsbAccKind = dataModels["codAccKindName"].ToString();
-                    tsbApplyDtlModel.tsbBgtDepCode = dataModels["codDepartName"].ToString();
-                    tsbApplyDtlModel.tsbBizCode = dataModels["codBiz"].ToString();
+                    tsbApplyDtlModel.tsbPlanCode = dataModels["tsbPlanCode"];
+                    tsbApplyDtlModel.tsbBgtSourceCode = dataModels["codBgtOrigin"];
+                    tsbApplyDtlModel.tsbAccKind = dataModels["codAccKindName"];
+                    tsbApplyDtlModel.tsbBgtDepCode = dataModels["codDepartName"];
+                    tsbApplyDtlModel.tsbBizCode = dataModels["codBiz"];
 
                     tmpS.tsbYear = tsbApplyDtlModel.tsbYear;
                     tmpS.tsbApplyNo = tsbApplyDtlModel.tsbApplyNo;
@@ -1002,15 +992,14 @@ setTimeout(function(){
                     tmpS.tsbApplySeq = tsbApplyDtlModel.tsbApplySeq;
                     tmpS.tsbOutlayCode = tsbApplyDtlModel.tsbOutlayCode;
                     tmpS.tsbPlanCode = tsbApplyDtlModel.tsbPlanCode;
-                    tmpS.tsbPlanCode = tsbApplyDtlModel.tsbPlanCode;
                     tmpS.tsbBgtSourceCode = tsbApplyDtlModel.tsbBgtSourceCode;
                     tmpS.tsbAccKind = tsbApplyDtlModel.tsbAccKind;
                     tmpS.tsbBgtDepCode = tsbApplyDtlModel.tsbBgtDepCode;
                     tmpS.tsbBizCode = tsbApplyDtlModel.tsbBizCode;
 
-                    tmpS.tsbPayeeNo = dataModels["EtsbPayeeNo"].ToString();
-                    tmpS.tsbPayeeName = dataModels["EtsbPayeeName"].ToString();
-                    tmpS.tsbPayeeKind = dataModels["EtsbPayeeKind"].ToString();
+                    tmpS.tsbPayeeNo = dataModels["EtsbPayeeNo"];
+                    tmpS.tsbPayeeName = dataModels["EtsbPayeeName"];
+                    tmpS.tsbPayeeKind = dataModels["EtsbPayeeKind"];
 
                     if (tmpLS_ModifyShowViewModel01 == null) tmpLS_ModifyShowViewModel01 = new List<ModifyShowViewModel01>();
                     tmpLS_ModifyShowViewModel01.Add(tmpS);
@@ -1024,9 +1013,9 @@ setTimeout(function(){
                 GridView1.DataSource = tmpLS_ModifyShowViewModel01.AsEnumerable();
                 GridView1.DataBind();
 
-                txtScript.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
-                if (StrFun.atoi(txtScript.Text) <= 0) txtScript.Text = "0";
-                txtScript.Text = string.Format("{0:N0}", StrFun.atoi(txtScript.Text));
+                txtTotalMoney.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
+                if (StrFun.atoi(txtTotalMoney.Text) <= 0) txtTotalMoney.Text = "0";
+                txtTotalMoney.Text = string.Format("{0:N0}", StrFun.atoi(txtTotalMoney.Text));
             }
         }
 
@@ -1034,8 +1023,6 @@ setTimeout(function(){
         {
             Dictionary<string, string> dataModels = new Dictionary<string, string>();
             editDiv.GetControlsValue<Dictionary<string, string>>(dataModels);
-            Dictionary<string, string> tmpDIM = new Dictionary<string, string>();
-            FormView1.GetControlsValue(tmpDIM);
             if (string.IsNullOrWhiteSpace(txttsbMoney.Text))
             {
                 JavaScriptExt.Alert("請輸入金額！");
@@ -1044,10 +1031,10 @@ setTimeout(function(){
             {
                 //若預算檔中有此筆資料
                 short int_bgtYear = System.Convert.ToInt16(Session["default_Year"].ToString());
-                String tsbBgtSourceCode = dataModels["codBgtOrigin"].ToString();
-                String tsbAccKind = dataModels["codAccKindName"].ToString();
+                String tsbBgtSourceCode = dataModels["codBgtOrigin"];
+                String tsbAccKind = dataModels["codAccKindName"];
 
-                Boolean tmpBoo = shareFunction01.fun03.ChekhavebgtBudget(int_bgtYear, dataModels["tsbPlanCode"].ToString(), tsbBgtSourceCode, tsbAccKind, Request[ddloulOutlayCode.ClientID].ToString());
+                Boolean tmpBoo = shareFunction01.fun03.ChekhavebgtBudget(int_bgtYear, dataModels["tsbPlanCode"], tsbBgtSourceCode, tsbAccKind, Request[ddloulOutlayCode.ClientID].ToString());
 
                 if (!tmpBoo)
                 {
@@ -1071,17 +1058,16 @@ setTimeout(function(){
                     _tsbApplyDtlChk.tsbOutlayCode = Request[ddloulOutlayCode.ClientID].ToString();
                     _tsbApplyDtlChk.tsbMoney = StrFun.atoi(txttsbMoney.Text);
                     _tsbApplyDtlChk.tsbPlanCode = Request[ddltsbPlanCode.ClientID].ToString();
-                    _tsbApplyDtlChk.tsbBgtSourceCode = dataModels["codBgtOrigin"].ToString();
-                    _tsbApplyDtlChk.tsbAccKind = dataModels["codAccKindName"].ToString();
-                    _tsbApplyDtlChk.tsbBgtDepCode = dataModels["codDepartName"].ToString();
-                    _tsbApplyDtlChk.tsbBizCode = dataModels["codBiz"].ToString();
+                    _tsbApplyDtlChk.tsbBgtSourceCode = dataModels["codBgtOrigin"];
+                    _tsbApplyDtlChk.tsbAccKind = dataModels["codAccKindName"];
+                    _tsbApplyDtlChk.tsbBgtDepCode = dataModels["codDepartName"];
+                    _tsbApplyDtlChk.tsbBizCode = dataModels["codBiz"];
 
                     tmpLS_ModifyShowViewModel.tsbYear = _tsbApplyDtlChk.tsbYear;
                     tmpLS_ModifyShowViewModel.tsbApplyNo = _tsbApplyDtlChk.tsbApplyNo;
                     tmpLS_ModifyShowViewModel.tsbMoney = _tsbApplyDtlChk.tsbMoney;
                     tmpLS_ModifyShowViewModel.tsbApplySeq = _tsbApplyDtlChk.tsbApplySeq;
                     tmpLS_ModifyShowViewModel.tsbOutlayCode = _tsbApplyDtlChk.tsbOutlayCode;
-                    tmpLS_ModifyShowViewModel.tsbPlanCode = _tsbApplyDtlChk.tsbPlanCode;
                     tmpLS_ModifyShowViewModel.tsbPlanCode = _tsbApplyDtlChk.tsbPlanCode;
                     tmpLS_ModifyShowViewModel.tsbBgtSourceCode = _tsbApplyDtlChk.tsbBgtSourceCode;
                     tmpLS_ModifyShowViewModel.tsbAccKind = _tsbApplyDtlChk.tsbAccKind;
@@ -1099,9 +1085,9 @@ setTimeout(function(){
                     {
                         if (!string.IsNullOrEmpty(dataModels["EtsbPayeeName"]) && !string.IsNullOrEmpty(dataModels["EtsbPayeeNo"]))
                         {
-                            tmpLS_ModifyShowViewModel.tsbPayeeNo = dataModels["EtsbPayeeNo"].ToString();
-                            tmpLS_ModifyShowViewModel.tsbPayeeKind = dataModels["EtsbPayeeKind"].ToString();
-                            tmpLS_ModifyShowViewModel.tsbPayeeName = dataModels["EtsbPayeeName"].ToString();
+                            tmpLS_ModifyShowViewModel.tsbPayeeNo = dataModels["EtsbPayeeNo"];
+                            tmpLS_ModifyShowViewModel.tsbPayeeKind = dataModels["EtsbPayeeKind"];
+                            tmpLS_ModifyShowViewModel.tsbPayeeName = dataModels["EtsbPayeeName"];
                         }
                         else
                         {
@@ -1116,11 +1102,11 @@ setTimeout(function(){
                     GridView1.DataSource = tmpLS_ModifyShowViewModel01.AsEnumerable();
                     GridView1.DataBind();
 
-                    TextBox txtScript = FormView1.FindControl("txttsbMoney") as TextBox;
+                    TextBox txtTotalMoney = FormView1.FindControl("txttsbMoney") as TextBox;
 
-                    txtScript.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
-                    if (StrFun.atoi(txtScript.Text) <= 0) txtScript.Text = "0";
-                    txtScript.Text = string.Format("{0:N0}", StrFun.atoi(txtScript.Text));
+                    txtTotalMoney.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
+                    if (StrFun.atoi(txtTotalMoney.Text) <= 0) txtTotalMoney.Text = "0";
+                    txtTotalMoney.Text = string.Format("{0:N0}", StrFun.atoi(txtTotalMoney.Text));
                 }
                 else
                 {
@@ -1155,10 +1141,10 @@ setTimeout(function(){
                 GridView1.DataSource = tmpLS_ModifyShowViewModel01.AsEnumerable();
                 GridView1.DataBind();
 
-                TextBox txtScript = FormView1.FindControl("txttsbMoney") as TextBox;
+                TextBox txtTotalMoney = FormView1.FindControl("txttsbMoney") as TextBox;
 
-                txtScript.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
-                if (StrFun.atoi(txtScript.Text) <= 0) txtScript.Text = "0";
+                txtTotalMoney.Text = _tsbApplyDtl.Sum(x => x.tsbMoney).ToString();
+                if (StrFun.atoi(txtTotalMoney.Text) <= 0) txtTotalMoney.Text = "0";
             }
         }
 
@@ -1180,14 +1166,14 @@ setTimeout(function(){
         public String OutlayFormat(object OutlayCode)
         {
 
-            String SearchValue;
+            String tmpOutlayCode;
             if (OutlayCode == null)
             {
                 JavaScriptExt.Alert("用途別代碼空值");
                 return "";
             }
             else
-            { SearchValue = OutlayCode.ToString(); }
+            { tmpOutlayCode = OutlayCode.ToString(); }
 
             _codOutlayCode = this.ViewState["outLayCode"] as List<codOutlayCodeDTO>;
             if (_codOutlayCode == null)
@@ -1195,9 +1181,9 @@ setTimeout(function(){
                 _codOutlayCode = _codOutlayCodeService.SelectAllData().ToList();
                 this.ViewState["outLayCode"] = _codOutlayCode;
             }
-            var tmpDT = _codOutlayCode.Where(x => x.codCodeVer == (Keys.tsbYear != 0 ? Keys.tsbYear : int.Parse(Session["default_Year"].ToString())) & x.oulOutlayCode == SearchValue).FirstOrDefault();
+            var tmpDT = _codOutlayCode.Where(x => x.codCodeVer == (Keys.tsbYear != 0 ? Keys.tsbYear : int.Parse(Session["default_Year"].ToString())) & x.oulOutlayCode == tmpOutlayCode).FirstOrDefault();
 
-            return (SearchValue + " " + tmpDT.oulOutlayName);
+            return (tmpOutlayCode + " " + tmpDT.oulOutlayName);
 
         }
         public String CodeFormat(string tmpValue, String tmpddlName = null)
@@ -1255,7 +1241,6 @@ setTimeout(function(){
                         tmpN.tsbBgtSourceCode = x.tsbBgtSourceCode;
                         tmpN.tsbBgtDepCode = x.tsbBgtDepCode;
                         tmpN.tsbPlanCode = x.tsbPlanCode;
-                        tmpN.tsbBizCode = x.tsbBizCode;
 
                         tsbDecideDtlDTO tmpTemp = tmpLS_tsbDecideDtlDTO.Where(d => d.tsbApplySeq == tmpN.tsbApplySeq).FirstOrDefault();
 
